@@ -48,41 +48,38 @@ public class Host : IPunPrefabPool
     public string Command(string line)
     {
         string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
-        string[] keys = words.Length > 1 ? words[1].Split('+').Select(k => k.EndsWith("Button") ? "<Mouse>/" + k : "<Keyboard>/" + k).ToArray() : null;
+        string name = words.Length > 1 ? words[1] : "";
         switch (words[0])
         {
             case "create" or "join" when SceneManager.activeScene != "Lobby":
                 return "not in the Lobby";
-            case "create" or "join":
-                (words[0] == "create" ? lobby.CreateRoomInput : lobby.JoinRoomInput).text = words.Length > 1 ? words[1] : "";
-                if (words[0] == "create") lobby.CreateRoom();
-                else lobby.JoinRoom();
-                Run(0.1f);
+            case "create":
+                lobby.CreateRoomInput.text = name;
+                lobby.CreateRoom();
+                break;
+            case "join":
+                lobby.JoinRoomInput.text = name;
+                lobby.JoinRoom();
                 break;
             case "open":
-                Console.WriteLine(GameServer.CreateRoom(words[1]) == 0 ? "the name is taken" : "another player opened " + words[1]);
+                Console.WriteLine(GameServer.CreateRoom(name) == 0 ? "the name is taken" : "another player opened " + name);
                 break;
-            case "press":
-                InputSystem.Press(keys[0]);
-                Run(1f / 60);
-                InputSystem.Release(keys[0]);
-                Run(0.1f);
-                break;
-            case "hold":
+            case "press" or "hold":
+                string[] keys = name.Split('+').Select(k => (k.EndsWith("Button") ? "<Mouse>/" : "<Keyboard>/") + k).ToArray();
                 foreach (string key in keys) InputSystem.Press(key);
-                Run(float.Parse(words[2]));
+                Run(words[0] == "hold" ? float.Parse(words[2]) : 1f / 60);
                 foreach (string key in keys) InputSystem.Release(key);
-                break;
+                return Screen();
             case "mouse":
                 InputSystem.MoveMouse(float.Parse(words[1]), float.Parse(words[2]));
-                Run(1f / 60);
                 break;
             case "wait":
                 Run(float.Parse(words[1]));
-                break;
+                return Screen();
             default:
                 return "unknown command: " + line;
         }
+        Run(1f / 60);
         return Screen();
     }
 
@@ -148,9 +145,7 @@ public class Host : IPunPrefabPool
         hold.AddComponent<PhotonView>();
         itemHold = hold.AddComponent<ItemHold>();
         itemHold.acceptableItems = new List<int> { 1, 2 };
-        itemHold.itemPosition = new GameObject("ItemPosition").transform;
-        itemHold.itemPosition.SetParent(hold.transform);
-        itemHold.itemPosition.localPosition = new Vector3(0, 0.4f, 0);
+        itemHold.itemPosition = Part(hold.transform, "ItemPosition", new Vector3(0, 0.4f, 0));
 
         GameObject seat = Box("Seat", null, new Vector3(2, 0.5f, 1.6f), new Vector3(0.8f, 0.5f, 0.8f), "Untagged", "Seat");
         seat.GetComponent<BoxCollider>().center = new Vector3(0, -0.25f, 0);
@@ -158,9 +153,8 @@ public class Host : IPunPrefabPool
 
     static GameObject Box(string name, Transform parent, Vector3 position, Vector3 size, string tag, string layer)
     {
-        GameObject box = new GameObject(name) { tag = tag, layer = LayerMask.NameToLayer(layer) };
-        box.transform.SetParent(parent);
-        box.transform.localPosition = position;
+        GameObject box = Part(parent, name, position).gameObject;
+        (box.tag, box.layer) = (tag, LayerMask.NameToLayer(layer));
         box.AddComponent<BoxCollider>().size = size;
         return box;
     }
@@ -173,20 +167,20 @@ public class Host : IPunPrefabPool
         body.AddComponent<CharacterController>();
         body.AddComponent<PhotonView>();
         PlayerController controller = body.AddComponent<PlayerController>();
-        controller.cam = Part(body, "Camera", new Vector3(0, 0.6f, 0)).gameObject.AddComponent<Camera>();
+        controller.cam = Part(body.transform, "Camera", new Vector3(0, 0.6f, 0)).gameObject.AddComponent<Camera>();
         controller.cam.gameObject.AddComponent<AudioListener>();
         typeof(PlayerController).GetField("mainCamera", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(controller, controller.cam);
-        controller.groundCheck = Part(body, "GroundCheck", new Vector3(0, -1, 0));
-        controller.itemHolder = Part(body, "ItemHolder", new Vector3(0.4f, 0.2f, 0.6f));
+        controller.groundCheck = Part(body.transform, "GroundCheck", new Vector3(0, -1, 0));
+        controller.itemHolder = Part(body.transform, "ItemHolder", new Vector3(0.4f, 0.2f, 0.6f));
         (controller.interactRange, controller.toolRange, controller.seatRecoveryTime) = (4, 4, 1);
         controller.stamina = controller.maxStamina = 20;
         return body;
     }
 
-    static Transform Part(GameObject body, string name, Vector3 localPosition)
+    static Transform Part(Transform parent, string name, Vector3 localPosition)
     {
         Transform part = new GameObject(name).transform;
-        part.SetParent(body.transform);
+        part.SetParent(parent);
         part.localPosition = localPosition;
         return part;
     }

@@ -27,7 +27,6 @@ namespace Photon.Pun
 {
     public enum RpcTarget { AllBuffered }
 
-    [AttributeUsage(AttributeTargets.Method)]
     public class PunRPC : Attribute { }
 
     public struct PhotonMessageInfo { }

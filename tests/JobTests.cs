@@ -145,8 +145,9 @@ public class JobTests
     [Fact]
     public void ToolsBuildTheRailroadStepByStep()
     {
-        Host host = Play("hold a 0.5;press e;hold w 1;press leftButton;press leftButton;hold s 1;hold d 0.25;press e;hold w 1;press leftButton;"
-            + "hold s 1;hold d 0.25;press e;hold w 1;press leftButton");
+        Host host = Play("hold a 0.5;press e;hold w 1;press leftButton");
+        Assert.StartsWith("1Dirt1* 0- ", States(host));
+        Do(host, "press leftButton;hold s 1;hold d 0.25;press e;hold w 1;press leftButton;hold s 1;hold d 0.25;press e;hold w 1;press leftButton");
         Assert.Equal("2Dirt2 1Gravel 1Wood1 10-* 0- 10- 0- 0- 0- 0-", States(host));
         Do(host, "hold w 1;press leftButton;hold s 2;hold d 0.25;press e;hold w 1;press leftButton;hold a 0.5;press leftButton;hold s 1;hold d 0.75;press e;"
             + "hold w 1;hold a 0.25;press leftButton");
