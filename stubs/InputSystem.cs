@@ -1,5 +1,5 @@
-// Stand-in for Unity's Input System (UnityEngine.InputSystem): actions bound to control paths, which the host presses,
-// releases and moves; an action bound to four keys reads them as a 2D vector (up, down, left, right).
+// Stand-in for Unity's Input System (UnityEngine.InputSystem): actions bound to control paths that the host sets;
+// an action bound to four keys reads them as a 2D vector (up, down, left, right).
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,5 +1,4 @@
-// Stand-in for Photon PUN 2 (Photon.Pun) and an in-process Photon server (Photon.Realtime), with one client: connecting,
-// the lobby, rooms by name, scene loading, instantiation through a prefab pool, view ids, ownership and RPCs.
+// Stand-in for Photon PUN 2 (Photon.Pun) and an in-process Photon server (Photon.Realtime), with one client.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -10,15 +9,13 @@ using UnityEngine.SceneManagement;
 
 namespace Photon.Realtime
 {
-    // The open rooms by name, each with its number of players; a room's first player is its master client.
+    // The open rooms by name and their player counts; the methods return the actor number given, 0 when refused.
     public static class GameServer
     {
         static readonly Dictionary<string, int> rooms = new Dictionary<string, int>();
 
-        // Returns the actor number the player gets in the new room, or 0 when the name is taken.
         public static int CreateRoom(string roomName) => rooms.TryAdd(roomName == "" ? Guid.NewGuid().ToString() : roomName, 1) ? 1 : 0;
 
-        // Returns the actor number the player gets in the room, or 0 when there is no such room.
         public static int JoinRoom(string roomName) => rooms.ContainsKey(roomName) ? ++rooms[roomName] : 0;
     }
 }
@@ -31,10 +28,7 @@ namespace Photon.Pun
 
     public struct PhotonMessageInfo { }
 
-    public class PhotonStream
-    {
-        public bool IsWriting { get; set; }
-    }
+    public class PhotonStream { public bool IsWriting { get; set; } }
 
     public interface IPunObservable
     {

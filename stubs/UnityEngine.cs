@@ -1,5 +1,5 @@
-// Stand-in for the Unity engine (UnityEngine, UnityEngine.SceneManagement): the members the scripts call, a transform
-// hierarchy, the script lifecycle, frames, physics against box colliders, and scenes that the host builds in code.
+// Stand-in for the Unity engine (UnityEngine, UnityEngine.SceneManagement): transforms, the script lifecycle, frames,
+// box-collider physics, and scenes that the host builds in code.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -107,10 +107,7 @@ namespace UnityEngine
 
     public enum CursorLockMode { None, Locked }
 
-    public static class Cursor
-    {
-        public static CursorLockMode lockState;
-    }
+    public static class Cursor { public static CursorLockMode lockState; }
 
     public struct LayerMask
     {
