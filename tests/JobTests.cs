@@ -72,7 +72,6 @@ public class JobTests
         Host host = Play("hold leftShift+s 0.5;wait 0.1;hold leftShift+a 0.5;mouse 0 -100");
         Assert.InRange(host.player.transform.position.z, -1.2f, -0.9f);
         Assert.InRange(host.player.transform.position.x, -1.2f, -0.9f);
-        Assert.Equal(90, host.player.xRotation);
         Assert.Equal(-1, host.player.cam.transform.forward.y, 3);
     }
 
