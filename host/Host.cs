@@ -86,7 +86,7 @@ public class Host : IPunPrefabPool
     public string Screen()
     {
         StringBuilder screen = new StringBuilder("scene: " + SceneManager.activeScene);
-        if (SceneManager.activeScene != "Game" || player == null) return screen.ToString();
+        if (SceneManager.activeScene != "Game") return screen.ToString();
         Transform body = player.transform;
         Physics.Raycast(player.cam.ViewportPointToRay(new Vector3(0.5f, 0.5f, 0)), out RaycastHit hit, player.interactRange);
         screen.Append($"\nplayer at {body.position}, yaw {body.eulerAngles.y:0}, pitch {player.xRotation:0}, crosshair on {hit.transform?.name ?? "nothing"}");
@@ -118,11 +118,12 @@ public class Host : IPunPrefabPool
         int[] partNumbers = { 1, 2, 3, 3, 4, 4, 5, 6, 7, 8 }, tools = { 1, 2, 3, 3, 4, 4, 5, 5, 5, 5 };
         Vector3[] places = { new(0, 0.05f, 0), new(0, 0.05f, 0), new(0, 0.1f, -1), new(0, 0.1f, 1), new(-0.5f, 0.2f, 0), new(0.5f, 0.2f, 0),
             new(-0.5f, 0.25f, -1), new(-0.5f, 0.25f, 1), new(0.5f, 0.25f, -1), new(0.5f, 0.25f, 1) };
-        Vector3[] sizes = { new(2.4f, 0.1f, 3), new(2.4f, 0.1f, 3), new(2.4f, 0.1f, 0.6f), new(2.4f, 0.1f, 0.6f), new(0.4f, 0.1f, 3), new(0.4f, 0.1f, 3) };
+        Vector3[] sizes = { new(2.4f, 0.1f, 3), new(2.4f, 0.1f, 3), new(2.4f, 0.1f, 0.6f), new(2.4f, 0.1f, 0.6f), new(0.4f, 0.1f, 3), new(0.4f, 0.1f, 3),
+            new(0.4f, 0.1f, 0.6f), new(0.4f, 0.1f, 0.6f), new(0.4f, 0.1f, 0.6f), new(0.4f, 0.1f, 0.6f) };
         parts = new RailRoadPart[names.Length];
         for (int i = 0; i < names.Length; i++)
         {
-            GameObject piece = Box(names[i], railRoad.transform, places[i], i < sizes.Length ? sizes[i] : new Vector3(0.4f, 0.1f, 0.6f), "RailRoad", "Default");
+            GameObject piece = Box(names[i], railRoad.transform, places[i], sizes[i], "RailRoad", "Default");
             piece.GetComponent<BoxCollider>().enabled = i == 0;
             piece.AddComponent<Animator>();
             parts[i] = piece.AddComponent<RailRoadPart>();
