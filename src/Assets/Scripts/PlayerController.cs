@@ -201,12 +201,9 @@ public class PlayerController : MonoBehaviourPunCallbacks, IPunObservable
                 {
                     if (hit.transform.GetComponent<ItemHold>().itemHeld != null)
                     {
-                        if (hit.transform.GetComponent<ItemHold>().itemHeld != null)
+                        if (!hit.transform.GetComponent<ItemHold>().acceptableItems.Contains(item.GetComponent<Item>().tool))
                         {
-                            if (!hit.transform.GetComponent<ItemHold>().acceptableItems.Contains(item.GetComponent<Item>().tool))
-                            {
-                                return;
-                            }
+                            return;
                         }
                         //format is ITEM.PARENT.POSITION
                         item.GetComponent<Item>().MatchParent(hit.transform, hit.transform.GetComponent<ItemHold>().itemPosition);
