@@ -279,12 +279,12 @@ public class PlayerController : MonoBehaviourPunCallbacks, IPunObservable
                 item.transform.GetComponent<Item>().GroundPosition(hit.point, this.gameObject);
                 item = null;
             }
-            else if (Physics.Raycast(transform.position + transform.forward / 2, new Vector3(0, -1, 0) + (transform.forward / 2), out hit, 10f, groundMask) && Vector3.Angle(Vector3.up, hit.normal) < 50f)
+            else if (Physics.Raycast(transform.position + transform.forward / 2, Vector3.down + (transform.forward / 2), out hit, 10f, groundMask) && Vector3.Angle(Vector3.up, hit.normal) < 50f)
             {
                 item.transform.GetComponent<Item>().GroundPosition(hit.point, this.gameObject);
                 item = null;
             }
-            else if (Physics.Raycast(transform.position, new Vector3(0, -1, 0), out hit, 10f, groundMask))
+            else if (Physics.Raycast(transform.position, Vector3.down, out hit, 10f, groundMask))
             {
                 item.transform.GetComponent<Item>().GroundPosition(hit.point, this.gameObject);
                 item = null;
